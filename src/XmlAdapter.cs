@@ -2032,13 +2032,15 @@ namespace SyveTia.Publish.Adapters.XML
 			// Standard input is closed at once so the child never waits for input that will not
 			// come.
 			proc.StandardInput.Close();
-			// Standard error is read line by line until the process exits, and each line is logged
-			// as a warning. ReadLine blocks until a line arrives or the stream closes, so this
-			// loop paces itself on the child's output.
-			while (!proc.HasExited)
+			// Standard error is read line by line until it closes, and each line is logged as a
+			// warning. ReadLine blocks until a line arrives or the stream closes, so this loop
+			// paces itself on the child's output.
+			string line;
+			while ((line = proc.StandardError.ReadLine()) != null)
 			{
-				Log.User.Warn(proc.StandardError.ReadLine());
+				Log.User.Warn(line);
 			}
+			proc.WaitForExit();
 		}
 		
 		XslCompiledTransform MakeLoadedTransform(string ParamPath)

@@ -1,0 +1,1 @@
+ParameterFilesList.Add(ParameterDocument + ".part")
