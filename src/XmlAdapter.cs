@@ -593,7 +593,7 @@ namespace SyveTia.Publish.Adapters.XML
 								argumentList.AddParam("ParameterReapplyListTemplates", "", ParamReapplyListTemplates);
 								// The stylesheet receives the type under this exact parameter
 								// name, and the stylesheet must declare the same name to read it.
-								argumentList.AddParam("ParemeterType", "", ParamType);
+								argumentList.AddParam("ParameterType", "", ParamType);
 								argumentList.AddParam("ParameterXmlParamsPath", "", duplicate_document_and_apply_settings_params_xml);
 								using (XmlTextWriter writer = MakeTransformWriter(duplicate_document_and_apply_settings_debug_xml))
 								{

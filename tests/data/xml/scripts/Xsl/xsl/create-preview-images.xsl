@@ -1,0 +1,6 @@
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:msxsl="urn:schemas-microsoft-com:xslt" xmlns:f="urn:test">
+	<xsl:include href="wwxmladapter:scripts/Xsl/xsl/write.xsl" />
+	<xsl:param name="ParameterDocumentPath" />
+	<xsl:param name="ParameterPreviewImagesInfoPath" />
+	<xsl:template match="/"><xsl:value-of select="f:write($ParameterPreviewImagesInfoPath, $ParameterDocumentPath)" /></xsl:template>
+</xsl:stylesheet>
