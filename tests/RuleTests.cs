@@ -16,7 +16,6 @@ namespace SyveTia.Publish.Adapters.XML.Tests
 		string Xml(string ParamDocumentText)
 		{
 			string lDocument = Write("a.xml", ParamDocumentText);
-			File.Delete(Output("a.out"));
 			Assert.True(mAdapter.GenerateXML(mProgress, lDocument, lDocument, Output("a.out")));
 			return File.ReadAllText(Output("a.out"));
 		}
@@ -55,6 +54,8 @@ namespace SyveTia.Publish.Adapters.XML.Tests
 			string lDocument = Write("a.xml", "<doc />");
 			mProgress.Abort = true;
 			Assert.False(mAdapter.GenerateXML(mProgress, lDocument, lDocument, Output("a.out")));
+			// The stylesheet did write the output: the abort alone fails the job.
+			Assert.True(File.Exists(Output("a.out")));
 		}
 
 		[Theory]
