@@ -261,10 +261,12 @@ namespace SyveTia.Publish.Adapters.XML
 					{
 						try 
 						{
-							// Add throws ArgumentException on a public id already loaded,
-							// including one from an earlier catalog file; only malformed URIs are
-							// caught here.
-							_PublicToSystem.Add(publicId, new Uri(systemUri));
+							// The first entry read for a public id keeps it, so catalogs count in
+							// the order they are read; only malformed URIs are caught here.
+							if (!_PublicToSystem.ContainsKey(publicId))
+							{
+								_PublicToSystem.Add(publicId, new Uri(systemUri));
+							}
 						} 
 						catch (UriFormatException) 
 						{

@@ -116,15 +116,15 @@ namespace SyveTia.Publish.Adapters.XML
             List<string> lReturn = new List<string>();
             List<string> lKeys = new List<string>();
             lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, publicId, systemUri, namespaceUri));
-            lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, publicId, string.Empty, string.Empty));
             lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, publicId, systemUri, string.Empty));
             lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, publicId, string.Empty, namespaceUri));
+            lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, publicId, string.Empty, string.Empty));
 
-            lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, string.Empty, systemUri, string.Empty));
             lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, string.Empty, systemUri, namespaceUri));
+            lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, string.Empty, systemUri, string.Empty));
             lKeys.Add(string.Format("{0}:{1}:{2}:{3}", rootElementName, string.Empty, string.Empty, namespaceUri));
 
-            // Empty parts make some keys identical; for example, with no public id, the second key
+            // Empty parts make some keys identical; for example, with no public id, the fourth key
             // is "book:::". Only the first copy is kept, so the order stays the same.
             foreach(string lKey in lKeys)
             {

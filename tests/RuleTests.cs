@@ -29,11 +29,14 @@ namespace SyveTia.Publish.Adapters.XML.Tests
 			Assert.Equal("Alt", Xml("<ndoc>x</ndoc>"));
 			// Root and namespace come before the root alone, whichever folder claims them.
 			Assert.Equal("x", Xml("<ndoc xmlns='urn:n'>x</ndoc>"));
+			// Root, public id and system id come before root and public id alone.
+			Assert.Equal("x", Xml("<!DOCTYPE pdup PUBLIC 'P' 'S'><pdup xmlns='urn:n'>x</pdup>"));
 		}
 
 		[Fact]
 		public void AStylesheetIncludedByAPublicIdIsFoundThroughTheCatalog()
 		{
+			// Alt's catalog.xml maps the same public id as Xsl's; the first one read keeps it.
 			string lDocument = Write("a.xml", "<dup />");
 			Assert.True(mAdapter.GeneratePDF(mProgress, lDocument, lDocument, true, new Hashtable(), new Hashtable(), "", Output("a.pdf")));
 			Assert.Equal("Alt", File.ReadAllText(Output("a.pdf")));
