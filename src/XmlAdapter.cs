@@ -803,7 +803,7 @@ namespace SyveTia.Publish.Adapters.XML
 						// The changed SVG goes to a separate temp file so the source image is
 						// never rewritten. The "image-path" attribute is redirected to that copy
 						// for the duration of the call.
-						svgTempPath = Path.GetTempFileName() + ".svg";
+						svgTempPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".svg");
 						svgDoc.Save(svgTempPath);
 						ParamAttributes["image-path"] = svgTempPath;
 						SyveTia.Common.Logging.Log.User.Info(string.Format(
@@ -824,7 +824,8 @@ namespace SyveTia.Publish.Adapters.XML
 			}
 			finally
 			{
-				// Clean up temp SVG
+				// The caller's "image-path" is given back, then the temp SVG is cleaned up
+				ParamAttributes["image-path"] = imagePath;
 				try
 				{
 					if (svgTempPath != null && File.Exists(svgTempPath))
@@ -2004,7 +2005,10 @@ namespace SyveTia.Publish.Adapters.XML
 			string versionKeyName = ePublisherExpressReg.GetSubKeyNames()[0];
 			// The "Path" value of that version key is the directory that holds Transformer.exe. It
 			// is also used as the working directory.
-			string epePath = ePublisherExpressReg.OpenSubKey(versionKeyName).GetValue("Path").ToString();
+			RegistryKey versionKey = ePublisherExpressReg.OpenSubKey(versionKeyName);
+			string epePath = versionKey.GetValue("Path").ToString();
+			versionKey.Close();
+			ePublisherExpressReg.Close();
 
 			string transformPuri = ParamGlobals["ParameterTransformPath"].ToString();
 			string filePath = ParamGlobals["ParameterFilePath"].ToString();
@@ -2032,6 +2036,9 @@ namespace SyveTia.Publish.Adapters.XML
 			// Standard input is closed at once so the child never waits for input that will not
 			// come.
 			proc.StandardInput.Close();
+			// Standard output is read in the background and dropped, so a child that writes much
+			// to it never blocks on a full pipe.
+			proc.BeginOutputReadLine();
 			// Standard error is read line by line until it closes, and each line is logged as a
 			// warning. ReadLine blocks until a line arrives or the stream closes, so this loop
 			// paces itself on the child's output.
@@ -2041,6 +2048,7 @@ namespace SyveTia.Publish.Adapters.XML
 				Log.User.Warn(line);
 			}
 			proc.WaitForExit();
+			proc.Dispose();
 		}
 		
 		XslCompiledTransform MakeLoadedTransform(string ParamPath)

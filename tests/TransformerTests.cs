@@ -1,5 +1,6 @@
 using System.Collections;
 using System.IO;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using Xunit;
 
@@ -25,6 +26,10 @@ namespace SyveTia.Publish.Adapters.XML.Tests
 			string lDocument = Write("a.xml", "<tdoc>some text</tdoc>");
 			Assert.Equal("", Log(() => Assert.True(mAdapter.GenerateXML(mProgress, lDocument, lDocument, Output("a.out")))));
 			Assert.EndsWith("<out>some text</out>", File.ReadAllText(Output("a.out")));
+			// The stylesheet's message echoes the document to standard output, more than a pipe holds.
+			lDocument = Write("a.xml", "<tdoc>" + new string('x', 100000) + "</tdoc>");
+			Task<bool> lJob = Task.Run(() => mAdapter.GenerateXML(mProgress, lDocument, lDocument, Output("a.out")));
+			Assert.True(lJob.Wait(60000) && lJob.Result);
 		}
 
 		[Fact]
