@@ -50,7 +50,7 @@ namespace SyveTia.Publish.Adapters.XML
 		string mDataDirectory;
 		static readonly bool smDebugXSLTransforms = AppConfig.Get("DebugXSLTransforms", "false").ToLower().Equals("true");
 		static readonly bool smDebugXmlAdapter = AppConfig.Get("DebugXMLAdapter", "false").ToLower().Equals("true");
-		static readonly string mToolName = "Xml Adapter";
+		static readonly string smToolName = "Xml Adapter";
 		bool mStop;
 		Uri mEmptyUri;
 		List<string> mPossibleScriptEntryUriStrings;
@@ -336,8 +336,8 @@ namespace SyveTia.Publish.Adapters.XML
 				// The cached checksum depends on the configuration, so it is cleared whenever
 				// Create replaces the configuration.
 				mChecksum = null;
-				string entryAssemblyPath = FileUtil.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-				string adapterDataPath = PathWithCaching.Combine(entryAssemblyPath, "xml")
+				string adapterAssemblyDirectory = FileUtil.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+				string adapterDataPath = PathWithCaching.Combine(adapterAssemblyDirectory, "xml")
 					;
 				mEmptyUri = new Uri(PathWithCaching.Combine(adapterDataPath, "scripts", "common", "xsl", "empty.xml"));
 				{
@@ -693,10 +693,10 @@ namespace SyveTia.Publish.Adapters.XML
 							writer.Close();
 						}
 
-						string get_postscript_for_image_xsl = GetScriptPath(scriptMapInfo, "generate-postscript-for-image.xsl");
+						string generate_postscript_for_image_xsl = GetScriptPath(scriptMapInfo, "generate-postscript-for-image.xsl");
 						try
 						{
-							XslCompiledTransform transform = MakeLoadedTransform(get_postscript_for_image_xsl);
+							XslCompiledTransform transform = MakeLoadedTransform(generate_postscript_for_image_xsl);
 							XsltArgumentList argumentList = new XsltArgumentList();
 							AddExtensionObjects(argumentList, ParamProgress, lExtension);
 							argumentList.AddParam("ParameterPostScriptPath", "", ParamPostScriptPath);
@@ -719,7 +719,7 @@ namespace SyveTia.Publish.Adapters.XML
 						}
 						catch
 						{
-							Log.User.Error(Messages.ErrorProcessingXslTransformFormat(get_postscript_for_image_xsl));
+							Log.User.Error(Messages.ErrorProcessingXslTransformFormat(generate_postscript_for_image_xsl));
 							throw;
 						}
 						finally
@@ -1600,7 +1600,7 @@ namespace SyveTia.Publish.Adapters.XML
 		{
 			get
 			{
-				return mToolName;
+				return smToolName;
 			}
 		}
 
@@ -1878,14 +1878,14 @@ namespace SyveTia.Publish.Adapters.XML
 		/// </summary>
 		static XmlReader MakeEmptyReader()
 		{
-			string mEmptyXmlOutputUri = "<Empty />";
+			string lEmptyXml = "<Empty />";
 #pragma warning disable 618
 			NameTable lEmptyNameTable = new NameTable();
 			XmlNamespaceManager lEmptyNSM = new XmlNamespaceManager(lEmptyNameTable);
 			// A fresh name table and namespace manager let the fragment parse as an element with
 			// no document or DTD around it.
 			XmlParserContext lEmptyContext = new XmlParserContext(null, lEmptyNSM, null, XmlSpace.None);
-			XmlTextReader lEmptyInput = new XmlTextReader(mEmptyXmlOutputUri, XmlNodeType.Element, lEmptyContext);
+			XmlTextReader lEmptyInput = new XmlTextReader(lEmptyXml, XmlNodeType.Element, lEmptyContext);
 #pragma warning restore 618
 
 			return lEmptyInput;
@@ -2010,7 +2010,7 @@ namespace SyveTia.Publish.Adapters.XML
 			versionKey.Close();
 			ePublisherExpressReg.Close();
 
-			string transformPuri = ParamGlobals["ParameterTransformPath"].ToString();
+			string transformPath = ParamGlobals["ParameterTransformPath"].ToString();
 			string filePath = ParamGlobals["ParameterFilePath"].ToString();
 			string outputPath = ParamGlobals["ParameterOutputFilePath"].ToString();
 			string originalDocPath = ParamGlobals["ParameterOriginalDocumentPath"].ToString();
@@ -2018,7 +2018,7 @@ namespace SyveTia.Publish.Adapters.XML
 			// Each of the four paths is wrapped in double quotes so paths with spaces reach
 			// Transformer.exe as single arguments. The order is transform, input, output, then
 			// original document.
-			string arguments = string.Format(@"""{0}"" ""{1}"" ""{2}"" ""{3}""", transformPuri, filePath, outputPath, originalDocPath);
+			string arguments = string.Format(@"""{0}"" ""{1}"" ""{2}"" ""{3}""", transformPath, filePath, outputPath, originalDocPath);
 
 			ProcessStartInfo processStartInfo = new ProcessStartInfo();
 			processStartInfo.FileName = Path.Combine(epePath, "Transformer.exe");
