@@ -337,8 +337,7 @@ namespace SyveTia.Publish.Adapters.XML
 				// Create replaces the configuration.
 				mChecksum = null;
 				string adapterAssemblyDirectory = FileUtil.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-				string adapterDataPath = PathWithCaching.Combine(adapterAssemblyDirectory, "xml")
-					;
+				string adapterDataPath = PathWithCaching.Combine(adapterAssemblyDirectory, "xml");
 				mEmptyUri = new Uri(PathWithCaching.Combine(adapterDataPath, "scripts", "common", "xsl", "empty.xml"));
 				{
 					Guid instanceGuid = Guid.Empty;
@@ -1097,9 +1096,8 @@ namespace SyveTia.Publish.Adapters.XML
 			IDictionary ParamTocStyles, IDictionary ParamProjectFiles, string ParamPdfSettings, string ParamPdfFilePath)
 		{
 			// Save-as currently produces exactly the same result as GeneratePDF.
-			bool result = GeneratePDF(ParamProgress, ParamOriginalDocumentPath, ParamDocumentPath, ParamSingleFile, ParamTocStyles,
+			return GeneratePDF(ParamProgress, ParamOriginalDocumentPath, ParamDocumentPath, ParamSingleFile, ParamTocStyles,
 				ParamProjectFiles, ParamPdfSettings, ParamPdfFilePath);
-			return result;
 		}
 
 		void Transform_XsltMessageEncountered(object sender, XsltMessageEncounteredEventArgs messageEvent)
@@ -1885,10 +1883,8 @@ namespace SyveTia.Publish.Adapters.XML
 			// A fresh name table and namespace manager let the fragment parse as an element with
 			// no document or DTD around it.
 			XmlParserContext lEmptyContext = new XmlParserContext(null, lEmptyNSM, null, XmlSpace.None);
-			XmlTextReader lEmptyInput = new XmlTextReader(lEmptyXml, XmlNodeType.Element, lEmptyContext);
+			return new XmlTextReader(lEmptyXml, XmlNodeType.Element, lEmptyContext);
 #pragma warning restore 618
-
-			return lEmptyInput;
 		}
 
 		XmlReader MakeXslReader(string ParamPath)
@@ -1902,9 +1898,7 @@ namespace SyveTia.Publish.Adapters.XML
 			lXslSettings.DtdProcessing = System.Xml.DtdProcessing.Ignore;
 			lXslSettings.XmlResolver = lUrlResolver;
 
-			XmlReader lXsl = XmlReader.Create(ParamPath, lXslSettings);
-
-			return lXsl;
+			return XmlReader.Create(ParamPath, lXslSettings);
 		}
 
 		void ExecutePythonFile(IProgress ParamProgress, ScriptMapInfo ParamScriptMapInfo, string ParamScriptFile, IDictionary<string, object> ParamGlobals)
@@ -2053,7 +2047,6 @@ namespace SyveTia.Publish.Adapters.XML
 		
 		XslCompiledTransform MakeLoadedTransform(string ParamPath)
 		{
-			XslCompiledTransform lResult = null;
 			using (XmlReader lXsl = MakeXslReader(ParamPath))
 			{
 				// Both the document() function and embedded script are enabled. Stylesheets depend
@@ -2067,9 +2060,8 @@ namespace SyveTia.Publish.Adapters.XML
 				// and catalog URIs work there too.
 				lTransform.Load(lXsl, lSettings, mResolver);
 #pragma warning restore 0612
-				lResult = lTransform;
+				return lTransform;
 			}
-			return lResult;
 		}
 
 		static XmlTextWriter MakeTransformWriter(string ParamPath)
@@ -2089,9 +2081,8 @@ namespace SyveTia.Publish.Adapters.XML
 		{
 			for (Exception exIt = exception; exIt != null; exIt = exIt.InnerException)
 			{
-				if (exIt is XsltException)
+				if (exIt is XsltException xe)
 				{
-					XsltException xe = exIt as XsltException;
 					if (xe.LineNumber > 0 && xe.LinePosition > 0)
 					{
 						Log.User.Error(Common.Resources.Messages.ErrorAtLinePositionSourceUriFormat(xe.LineNumber, xe.LinePosition, xe.SourceUri));
